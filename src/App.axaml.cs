@@ -27,6 +27,9 @@ public partial class App : Application
     // Remembers each icon path's last placement, so the settle pass below can skip a path that hasn't moved.
     static readonly ConditionalWeakTable<Avalonia.Controls.Shapes.Path, Place> Settled = new();
 
+    /// <summary>An icon's last placement, as SettleIcon wrote it.</summary>
+    sealed class Place { public string At = ""; }
+
     /// <summary>The app's own dark theme variants, both based on the dark theme.</summary>
     public static ThemeVariant CodeDark { get; } = new("CodeDark", ThemeVariant.Dark);
     /// <inheritdoc cref="CodeDark"/>
@@ -35,6 +38,10 @@ public partial class App : Application
     public override void Initialize()
     {
         AvaloniaXamlLoader.Load(this);
+        RegisterResources();
+        var styles = new Styles();
+        CompiledAvaloniaXaml.dc.ur(Avalonia.Markup.Xaml.XamlIl.Runtime.XamlIlRuntimeHelpers.CreateRootServiceProviderV2(), styles);
+        Styles.Add(styles);
 
         ToolTip.TipProperty.Changed.AddClassHandler<Control>(static (target, _) =>
         {
@@ -145,6 +152,7 @@ public partial class App : Application
             Settings settings = Settings.Load();
             Lang.Set(settings.LanguageInUse);
             RequestedThemeVariant = Variant(settings.Look);
+            ButtonTints.Tint();
 
             if (Program.SelfCheckFile is { } checks)   // run the self-check on the given file, then exit with its result.
             {

@@ -10,7 +10,6 @@ using Avalonia.Platform.Storage;
 using Avalonia.Threading;
 using ObdaZa.Core;
 using ObdaZa.Views;
-using ObdaZa.Window;
 using System;
 using System.Linq;
 

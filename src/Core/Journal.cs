@@ -111,3 +111,9 @@ public static class Journal
         _ => "LogPlain",
     };
 }
+
+/// <summary>Тон строки журнала: по нему панель выбирает цвет.</summary>
+public enum LogTone { Plain, Muted, Head, Good, Warn, Bad }
+
+/// <summary>Одна строка журнала, как её показывает панель.</summary>
+public sealed record LogLine(string Text, LogTone Tone, bool Bold = false);
