@@ -58,14 +58,18 @@ public partial class App
     ];
 
     /// <summary>
-    /// The palette goes into the application's own resources, under every look; each look's
+    /// The palette goes into the application's resources, under every look; each look's
     /// brushes go into its theme dictionary. CodeDark and VaultDark inherit Dark and change only
     /// their inks and, for VaultDark, the grounds; Light stands on the palette alone.
     /// </summary>
     private void RegisterResources()
     {
+        // Merged, because a dictionary's own keys are found before its theme dictionaries' and
+        // would hide every look's brushes.
+        var palette = new ResourceDictionary();
         foreach (var (key, value) in PaletteKeys.Zip(BuildPaletteResources(new Uri("avares://ObdaZa/"))))
-            Resources[key] = value;
+            palette[key] = value;
+        Resources.MergedDictionaries.Add(palette);
         Resources.ThemeDictionaries[ThemeVariant.Light] = Look(
             ("Tangerine", XamlClosure_1.Build_108), ("BurnInk", XamlClosure_1.Build_109), ("SeaInk", XamlClosure_1.Build_110),
             ("RowHover", XamlClosure_1.Build_111), ("AppBg", XamlClosure_1.Build_112), ("TextMuted", XamlClosure_1.Build_113),

@@ -123,6 +123,7 @@ public partial class MainWindow : Window
         }
         DragDrop.SetAllowDrop(this, true);
         AddHandler(DragDrop.DropEvent, (_, e) => DropFolder(e));
+        _values.Changed += _ => ShowChanged();
         _calm.Tick += (_, _) => { _calm.Stop(); StatusText.Text = _steady; StatusText.Classes.Set("refused", false); };
         WireRun();
         Closing += OnClosing;

@@ -150,7 +150,7 @@ public static class Door
                 Message = Text("message"),
             };
         }
-        catch (JsonException) { return null; }
+        catch (Exception) { return null; }
     }
 
     /// <summary>Asks the running operation to stop by the signal file: "" when written, else why not.</summary>

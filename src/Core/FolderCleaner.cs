@@ -42,7 +42,7 @@ public static class FolderCleaner
             return Lang.F("корень программы не очищается: {0}", real);
         if (Within(Real(Paths.App), real))
             return Lang.F("в этой папке лежит само окно: {0}", real);
-        if (working.Select(Real).FirstOrDefault(folder => !string.Equals(folder, real, StringComparison.OrdinalIgnoreCase) && Within(folder, real)) is { } inside)
+        if (working.Select(folder => Real(Paths.Full(folder))).FirstOrDefault(folder => !string.Equals(folder, real, StringComparison.OrdinalIgnoreCase) && Within(folder, real)) is { } inside)
             return Lang.F("в этой папке лежит рабочая папка программы ({0}): {1}", inside, real);
         return "";
     }
