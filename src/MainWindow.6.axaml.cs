@@ -265,7 +265,8 @@ public partial class MainWindow : Window
 
     private void ShowLines(IReadOnlyList<LogLine> lines)
     {
-        if (!Dispatcher.UIThread.CheckAccess()) { Dispatcher.UIThread.Post(() => ShowLines(lines)); return; }
+        // Lines may be added from any thread; the panel is the window's.
+        if (!Dispatcher.CheckAccess()) { Dispatcher.Post(() => ShowLines(lines)); return; }
         // Only a reader already at the end is taken along to the new end.
         var follow = LogScroll.Offset.Y + LogScroll.Viewport.Height >= LogScroll.Extent.Height - 40;
         foreach (var line in lines)
