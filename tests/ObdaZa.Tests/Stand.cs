@@ -79,7 +79,7 @@ public static class Stand
 
     public static void Press(this Control control)
     {
-        control.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        control.RaiseEvent(new RoutedEventArgs(control is MenuItem ? MenuItem.ClickEvent : Button.ClickEvent));
         Dispatcher.UIThread.RunJobs();
     }
 
@@ -89,12 +89,12 @@ public static class Stand
     public static string Status(this Window window) => window.Named<TextBlock>("StatusText").Text ?? "";
 
     /// <summary>Lets the UI thread work until the condition holds; fails after the time.</summary>
-    public static async Task Until(Func<bool> condition, double seconds = 30)
+    public static async Task Until(Func<bool> condition, double seconds = 30, Func<string>? seen = null)
     {
         var end = DateTime.Now.AddSeconds(seconds);
         while (!condition())
         {
-            Assert.True(DateTime.Now < end, "timed out waiting");
+            Assert.True(DateTime.Now < end, "timed out waiting: " + seen?.Invoke());
             await Task.Delay(30);
             Dispatcher.UIThread.RunJobs();
         }
