@@ -61,6 +61,8 @@ public static class Stand
         if (File.Exists(Path.Combine(root, Paths.DoorName)))
             File.SetUnixFileMode(Path.Combine(root, Paths.DoorName), (UnixFileMode)0b111_101_101);
         Paths.Use(root);
+        // The window keeps its history beside itself: each product root starts with none.
+        File.Delete(Path.Combine(Paths.Config, "gui-history.json"));
         return root;
     }
 

@@ -8,6 +8,8 @@ using Ellipse = Avalonia.Controls.Shapes.Ellipse;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
+using Avalonia.Input.Raw;
+using Avalonia.Platform.Storage;
 using Avalonia.Input.Platform;
 using Avalonia.LogicalTree;
 using Avalonia.Media;
@@ -254,6 +256,37 @@ public class WindowTests
         Assert.Equal("output", window.Named<TextBox>("TargetBox").Text);
         window.Named<Button>("ListFilesButton").Press();
         await Stand.Until(() => window.Log().Contains("[окно] в источнике input: папок 0, файлов 0"));
+    }
+
+    [AvaloniaFact]
+    public async Task A_dropped_folder_becomes_the_source_and_the_history_shows_pins_first_and_gone_folders()
+    {
+        var root = Stand.Root();
+        var window = Stand.Open();
+        var kept = Directory.CreateDirectory(Path.Combine(root, "kept")).FullName;
+        var data = new DataTransfer();
+        data.Add(DataTransferItem.CreateFile((await window.StorageProvider.TryGetFolderFromPathAsync(kept))!));
+        window.DragDrop(new Point(200, 200), RawDragEventType.DragEnter, data, DragDropEffects.Copy, RawInputModifiers.None);
+        window.DragDrop(new Point(200, 200), RawDragEventType.Drop, data, DragDropEffects.Copy, RawInputModifiers.None);
+        var box = window.Named<TextBox>("SourceBox");
+        Assert.Equal("kept", box.Text);
+        window.Named<Button>("SourcePinButton").Press();
+        var gone = Directory.CreateDirectory(Path.Combine(root, "gone")).FullName;
+        box.Focus();
+        box.Text = "gone";
+        window.KeyPress(Key.Enter, RawInputModifiers.None, PhysicalKey.Enter, null);
+        Directory.Delete(gone);
+
+        var button = window.Named<Button>("SourceHistoryButton");
+        var flyout = (Flyout)button.Flyout!;
+        flyout.ShowAt(button);
+        var rows = ((StackPanel)((ScrollViewer)flyout.Content!).Content!).Children.OfType<Button>().ToList();
+        Assert.Equal(kept, ToolTip.GetTip(rows[0]));
+        await Stand.Until(() => rows.Any(row => row.Classes.Contains("gone")));
+        Assert.Contains(gone, (string)ToolTip.GetTip(rows.Single(row => row.Classes.Contains("gone")))!);
+        Assert.Equal(3, rows.Count);
+        rows[0].Press();
+        await Stand.Until(() => box.Text == "kept");
     }
 
     [AvaloniaFact]
