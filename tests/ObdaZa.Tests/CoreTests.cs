@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
@@ -196,44 +195,20 @@ public class CoreTests
 
     // ---------- Lang ----------
 
-    /// <summary>Loads a dictionary as if it were config/i18n.json beside the program.</summary>
-    private static void Dictionary(string json)
-    {
-        var dir = Stand.Temp();
-        Directory.CreateDirectory(Path.Combine(dir, "config"));
-        File.WriteAllText(Path.Combine(dir, "config", "i18n.json"), json);
-        const string key = "APP_CONTEXT_BASE_DIRECTORY";
-        var before = AppContext.GetData(key);
-        typeof(Lang).GetField("_loaded", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, false);
-        try
-        {
-            AppContext.SetData(key, dir + Path.DirectorySeparatorChar);
-            Lang.Set("en");
-            Lang.T("загрузка");
-        }
-        finally { AppContext.SetData(key, before); Lang.Set("ru"); }
-    }
-
     [Fact]
-    public void T_translates_exact_texts_templates_with_translated_captures_and_lines()
+    public void T_translates_the_shipped_texts_templates_with_translated_captures_and_lines()
     {
-        Dictionary("""
-            {"тест-окно": {"en": "test-window", "de": "Test-Fenster"},
-             "тест-готово": {"en": "test-done", "de": "Test-fertig"},
-             "тест-только-англ": {"en": "test-en-only"},
-             "тест: {0} из {1}": {"en": "test: {0} of {1}", "de": "Test: {0} von {1}"}}
-            """);
         try
         {
-            Assert.Equal("тест-окно", Lang.T("тест-окно"));
+            Assert.Equal("готово к работе", Lang.T("готово к работе"));
             Lang.Set("en");
-            Assert.Equal("test-window", Lang.T("тест-окно"));
-            Assert.Equal("test: test-done of 5", Lang.T("тест: тест-готово из 5"));
-            Assert.Equal("test-window\ntest-done", Lang.T("тест-окно\nтест-готово"));
+            Assert.Equal("ready to work", Lang.T("готово к работе"));
+            Assert.Equal("the source is not on disk: /x", Lang.T("источника нет на диске: /x"));
+            Assert.Equal("Run “done”?", Lang.T("Выполнить «готово»?"));
+            Assert.Equal("ready to work\ncleared", Lang.T("готово к работе\nочищено"));
             Assert.Equal("тест-неизвестно", Lang.T("тест-неизвестно"));
             Lang.Set("de");
-            Assert.Equal("Test: Test-fertig von 5", Lang.T("тест: тест-готово из 5"));
-            Assert.Equal("test-en-only", Lang.T("тест-только-англ"));
+            Assert.Equal("ready to work", Lang.T("готово к работе"));
         }
         finally { Lang.Set("ru"); }
     }
