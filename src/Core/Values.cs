@@ -17,7 +17,7 @@ public sealed class Values
     /// <summary>
     /// The manifest default as text; a checkboxes default is a list and becomes its keys, one per line.
     /// </summary>
-    public static string Default(Field field) => field.Default.ValueKind == JsonValueKind.Array
+    private static string Default(Field field) => field.Default.ValueKind == JsonValueKind.Array
         ? string.Join('\n', field.Default.EnumerateArray().Select(FieldKinds.Text))
         : FieldKinds.Text(field.Default);
 

@@ -292,10 +292,12 @@ public class CoreTests
     private static Field F(string id) => Form.Fields.First(field => field.Id == id);
 
     [Fact]
-    public void Default_of_checkboxes_is_their_keys_one_per_line()
+    public void Unset_values_are_the_manifest_defaults_and_checkboxes_are_their_keys_one_per_line()
     {
-        Assert.Equal("text\ndata", Values.Default(F("kinds")));
-        Assert.Equal("true", Values.Default(F("flag")));
+        var values = new Values();
+        Assert.Equal("text\ndata", values.Get(F("kinds")));
+        Assert.Equal(new[] { "text", "data" }, values.Picked(F("kinds")));
+        Assert.True(values.IsOn(F("flag")));
     }
 
     [Fact]
