@@ -59,16 +59,7 @@ public static class Door
         if (!File.Exists(Paths.Door)) { Trouble = Lang.F("нет файла двери: {0}", Paths.Door); return null; }
         try
         {
-            var launch = Make(["manifest"]);
-            var start = new ProcessStartInfo(launch.Exe)
-            {
-                RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
-                CreateNoWindow = true, StandardOutputEncoding = Encoding.UTF8, StandardErrorEncoding = Encoding.UTF8,
-                WorkingDirectory = Paths.Root,
-            };
-            launch.Args.ForEach(start.ArgumentList.Add);
-            foreach (var (key, value) in launch.Env) start.Environment[key] = value;
-            using var process = Process.Start(start)!;
+            using var process = Process.Start(Runner.StartInfo(Make(["manifest"])))!;
             var output = process.StandardOutput.ReadToEndAsync();
             var errors = process.StandardError.ReadToEndAsync();
             if (!process.WaitForExit(waitMs))

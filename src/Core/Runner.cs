@@ -27,14 +27,7 @@ public sealed class Runner
     public bool Start(Launch launch)
     {
         if (Running) return false;
-        var start = new ProcessStartInfo(launch.Exe)
-        {
-            RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false, CreateNoWindow = true,
-            StandardOutputEncoding = Encoding.UTF8, StandardErrorEncoding = Encoding.UTF8, WorkingDirectory = Paths.Root,
-        };
-        launch.Args.ForEach(start.ArgumentList.Add);
-        foreach (var (key, value) in launch.Env) start.Environment[key] = value;
-        var process = new Process { StartInfo = start, EnableRaisingEvents = true };
+        var process = new Process { StartInfo = StartInfo(launch), EnableRaisingEvents = true };
         process.OutputDataReceived += (_, e) => Take(process, e.Data);
         process.ErrorDataReceived += (_, e) => Take(process, e.Data);
         process.Exited += (_, _) => Take(process, null);
@@ -51,6 +44,19 @@ public sealed class Runner
         process.BeginErrorReadLine();
         RunningChanged?.Invoke(true);
         return true;
+    }
+
+    /// <summary>The launch with both outputs read as UTF-8, in the product root, without a console window.</summary>
+    internal static ProcessStartInfo StartInfo(Launch launch)
+    {
+        var start = new ProcessStartInfo(launch.Exe)
+        {
+            RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false, CreateNoWindow = true,
+            StandardOutputEncoding = Encoding.UTF8, StandardErrorEncoding = Encoding.UTF8, WorkingDirectory = Paths.Root,
+        };
+        launch.Args.ForEach(start.ArgumentList.Add);
+        foreach (var (key, value) in launch.Env) start.Environment[key] = value;
+        return start;
     }
 
     // A null closes one of the two streams or tells the exit; after all three the run has ended.
