@@ -9,13 +9,15 @@ namespace ObdaZa;
 
 /// <summary>
 /// The window's signs: Lucide's icons by their names ("undo-2", "check-check"), drawn as strokes
-/// in a 10-unit box. A name Lucide lacks is unknown.
+/// in a 10-unit box. A name Lucide lacks is unknown; Lucide's former names "history" and "trash-2"
+/// stand for today's "rotate-ccw-clock" and "trash".
 /// </summary>
 public static class Icons
 {
     // Lucide draws on a 24-unit grid.
     private const double Grid = 24;
     private static readonly Dictionary<string, string?> Data = new();
+    private static readonly Dictionary<string, string> Former = new() { ["history"] = "rotate-ccw-clock", ["trash-2"] = "trash" };
 
     private static string? PathData(string key)
     {
@@ -24,7 +26,7 @@ public static class Icons
         {
             if (Data.TryGetValue(key, out var known)) return known;
             // "undo-2" is the kind Undo2, "check-check" is CheckCheck.
-            var name = string.Concat(key.Split('-').Select(part => part.Length == 0 ? "" : char.ToUpperInvariant(part[0]) + part[1..]));
+            var name = string.Concat(Former.GetValueOrDefault(key, key).Split('-').Select(part => part.Length == 0 ? "" : char.ToUpperInvariant(part[0]) + part[1..]));
             return Data[key] = Enum.TryParse<LucideIconKind>(name, false, out var kind) ? kind.GetGeometryData() : null;
         }
     }

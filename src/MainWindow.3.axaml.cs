@@ -233,15 +233,16 @@ public partial class MainWindow : Avalonia.Controls.Window
         }
         // For a forced close, the operation is asked to stop and the wait is bounded; it is not
         // killed.
+        bool ended = true;
         if (_runner.Running)
         {
             // Не жёстко: операция просится остановиться сама
             Door.AskToStop();
-            _runner.WaitForExit(LogLimit);
+            ended = _runner.WaitForExit(LogLimit);
         }
         SaveWindow();
         // The session is kept if the operation outlived the wait, since it may still be using it.
-        if (!_runner.Running)
+        if (ended)
         {
             Paths.DropSession();
         }

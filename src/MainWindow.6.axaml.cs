@@ -154,9 +154,10 @@ public partial class MainWindow : Window
         (source ? SourceBox : TargetBox).Text = Paths.Short(path);
     }
 
-    /// <summary>Sets the folder and its box, remembers it in the history and refreshes the pins.</summary>
+    /// <summary>Sets the folder and its box, remembers it in the history and refreshes the pins; a refused typed path no longer holds a run back.</summary>
     private void Choose(bool source, string path)
     {
+        _pathRefused = "";
         Show(source, path);
         _history?.Remember(source, path);
         ShowPins();
@@ -172,6 +173,7 @@ public partial class MainWindow : Window
     {
         if (Busy) { Say("идёт операция: пути не меняются", true); return; }
         var (input, output) = Folders();
+        _history?.ClearKeepPins();
         Choose(true, input);
         Choose(false, output);
         Say("пути возвращены к input и output", false, true);
@@ -206,7 +208,7 @@ public partial class MainWindow : Window
         var folder = e.DataTransfer.TryGetFiles()?.Select(item => item.TryGetLocalPath()).FirstOrDefault(Directory.Exists);
         if (folder == null) return;
         if (Busy) { Say("идёт операция: пути не меняются", true); return; }
-        Choose(true, folder);
+        Choose(true, Paths.Full(folder));
     }
 
     private async void OpenFolder(string path)

@@ -23,7 +23,10 @@ public sealed class Runner
 
     public bool Running => _process is not null;
 
-    /// <summary>Starts the launch; false (said in the journal) when another run is on or the program won't start.</summary>
+    /// <summary>
+    /// Starts the launch; false when another run is on, or when the program won't start: then the
+    /// reason goes to the journal and Finished comes with -1.
+    /// </summary>
     public bool Start(Launch launch)
     {
         if (Running) return false;
@@ -37,6 +40,7 @@ public sealed class Runner
         {
             Journal.Add(Lang.F("[окно] не запустилось {0}: {1}", launch.Exe, error.Message), LogTone.Bad);
             process.Dispose();
+            Finished?.Invoke(-1);
             return false;
         }
         _process = process;

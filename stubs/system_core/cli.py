@@ -44,7 +44,7 @@ def node(nid, en, ru, about, icon, runs=True, kind="", block=("", ""), beside=""
             "fields": list(fields), "children": list(children)}
 
 def manifest():
-    look, copying, outs = ("Overview", "Обзор"), ("Copying", "Копирование"), ("Outcomes", "Исходы")
+    look, copying = ("Overview", "Обзор"), ("Copying", "Копирование")
     files = node("files", "Files", "Файлы", ("Look at folders and copy files", "Просмотр папок и копирование файлов"),
                  "folder-open", runs=False, children=[
         node("list", "List", "Список", ("First level of the source", "Первый уровень источника"), "list", block=look),
@@ -82,13 +82,11 @@ def manifest():
             field("mask", "text", "source", "Mask", "Маска", "*.tmp", placeholder="*.tmp"),
             field("dry", "checkbox", "options", "Only show", "Только показать", True,
                   hint=("List the files without removing them", "Перечислить файлы, ничего не удаляя"))])])
-    checks = node("checks", "Checks", "Проверки", ("Long run, stop and every outcome", "Долгий запуск, стоп и все исходы"),
+    checks = node("checks", "Checks", "Проверки", ("Long run and stop", "Долгий запуск и стоп"),
                   "gauge", runs=False, children=[
         node("long", "Long", "Долгая", ("Waits, honouring the stop", "Ждет и слушается стопа"), "timer",
              block=("Long", "Долгие"), fields=[
-            field("seconds", "number", "run", "Seconds", "Секунд", 20, rng=(1, 600, 1))]),
-        node("partial", "In part", "Частично", ("Files named bad* fail", "Файлы bad* не выходят"), "circle-alert", block=outs),
-        node("fail", "Failure", "Сбой", ("Always ends with an error", "Всегда кончается ошибкой"), "octagon-x", block=outs)])
+            field("seconds", "number", "run", "Seconds", "Секунд", 20, rng=(1, 600, 1))])])
     stats = node("stats", "Summary", "Сводка", ("Files in source and target", "Файлы в источнике и цели"), "file-text", direct=True)
     wipe = node("wipe_workspace", "Clear workspace", "Очистить workspace",
                 ("Delete everything inside workspace", "Удаляет все внутри workspace"), "eraser", kind="dangerous")
@@ -264,26 +262,6 @@ def op_long(src, dst, v, stop):
             say(f"прошло {i // 4} с")
             event(event="pulse", text=f"шаг {i} / {n} | осталось {(n - i) // 4}с")
     return "done", 0, ""
-
-def op_partial(src, dst, v, stop):
-    bad = 0
-    for path in walk(need(src, "источник"), recursive=False):
-        name = os.path.basename(path)
-        try:
-            with open(path, "rb") as fh:
-                size = len(fh.read())
-            if name.lower().startswith("bad"):
-                raise OSError(0, "стенд считает файлы bad* сбойными")
-            say(f"прочитан: {name} ({human(size)})")
-        except OSError as err:
-            bad += 1
-            say(f"не вышло: {name} — {err.strerror}")
-    return outcome_of(bad, f"не вышло файлов: {bad}")
-
-def op_fail(src, dst, v, stop):
-    say("начинаю и сразу ломаюсь, как задумано")
-    print("стенд: нарочная ошибка для проверки окна", file=sys.stderr)
-    return "failed", 0, "стенд: операция завершилась с ошибкой"
 
 def op_stats(src, dst, v, stop):
     return tally(src, dst, False)

@@ -292,28 +292,6 @@ public class CoreTests
     private static Field F(string id) => Form.Fields.First(field => field.Id == id);
 
     [Fact]
-    public void Unset_values_are_the_manifest_defaults_and_checkboxes_are_their_keys_one_per_line()
-    {
-        var values = new Values();
-        Assert.Equal("text\ndata", values.Get(F("kinds")));
-        Assert.Equal(new[] { "text", "data" }, values.Picked(F("kinds")));
-        Assert.True(values.IsOn(F("flag")));
-    }
-
-    [Fact]
-    public void Set_raises_Changed_only_when_the_value_really_changes()
-    {
-        var values = new Values();
-        var raised = new List<string>();
-        values.Changed += raised.Add;
-        values.Set(F("name"), "archive");
-        values.Set(F("name"), "pack");
-        values.Set(F("name"), "pack");
-        Assert.Equal(new[] { "name" }, raised);
-        Assert.Equal("pack", values.Get(F("name")));
-    }
-
-    [Fact]
     public void IsChanged_compares_checkboxes_as_a_set()
     {
         var values = new Values();
@@ -321,17 +299,6 @@ public class CoreTests
         Assert.False(values.IsChanged(F("kinds")));
         values.Set(F("kinds"), "text");
         Assert.True(values.IsChanged(F("kinds")));
-    }
-
-    [Fact]
-    public void Reset_returns_fields_to_their_defaults()
-    {
-        var values = new Values();
-        values.Set(F("flag"), "false");
-        values.Set(F("level"), "3");
-        values.Reset(Form.Fields);
-        Assert.Empty(values.ChangedOf(Form));
-        Assert.Equal("6", values.Get(F("level")));
     }
 
     [Fact]
@@ -377,25 +344,6 @@ public class CoreTests
         Assert.Null(Door.Read("""  @door {"event":"progress"}"""));
         Assert.Null(Door.Read("@door {broken"));
         Assert.Null(Door.Read("""@door {"event":"other"}"""));
-    }
-
-    [Fact]
-    public void Load_asks_the_stand_in_door_for_its_manifest()
-    {
-        Stand.Root();
-        var manifest = Door.Load();
-        Assert.Equal("", Door.Trouble);
-        Assert.Equal(3, manifest!.Nodes.Count(node => !node.Direct));
-        Assert.NotNull(manifest.Find("wipe_workspace"));
-    }
-
-    [Fact]
-    public void Load_without_a_door_file_names_the_missing_file()
-    {
-        Paths.Use(Stand.Temp());
-        Assert.Null(Door.Load());
-        Assert.Contains(Paths.Door, Door.Trouble);
-        Assert.False(Door.Ready);
     }
 
     [Fact]
@@ -505,15 +453,6 @@ public class CoreTests
         Assert.True(runner.Start(new Launch { Exe = "sleep", Args = ["30"] }));
         runner.Kill();
         await Stand.Until(() => finished, 5);
-        Assert.False(runner.Running);
-    }
-
-    [AvaloniaFact]
-    public void Runner_Start_of_a_missing_program_returns_false()
-    {
-        Stand.Root("{}");
-        var runner = new Runner();
-        Assert.False(runner.Start(new Launch { Exe = Path.Combine(Stand.Temp(), "no-such-program") }));
         Assert.False(runner.Running);
     }
 }

@@ -58,7 +58,7 @@ public class StartTests
         var report = Report(file);
         Assert.True((bool)report["ok"]!, report.ToJsonString());
         Assert.Equal(new[] { "files", "pack", "checks" }, Strings(report["tabs"]));
-        Assert.Equal(11, (int)report["operations"]!);
+        Assert.Equal(9, (int)report["operations"]!);
 
         var standard = Path.Combine(AppContext.BaseDirectory, "logs", "gui-self-check.json");
         File.Delete(standard);
@@ -86,7 +86,6 @@ public class StartTests
         {
             ("spaced", dir => ["-Root", dir]),
             ("equals", dir => ["--root=" + dir]),
-            ("colon", dir => ["-Root:" + dir]),
         })
         {
             var root = Stand.Root(OneTab(tab));

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Avalonia;
 using Avalonia.Controls;
@@ -141,36 +142,46 @@ public class WindowTests
         window.ById<ToggleButton>("tab_checks").Press();
         window.ById<Button>("run_long").Press();
         await Stand.Until(() => State(window) == "run");
-        window.ById<Button>("run_fail").Press();
+        window.ById<Button>("run_long").Press();
         Assert.Equal("идёт другая операция", window.Status());
         window.Named<Button>("StopButton").Press();
         await Finished(window, "остановлено");
     }
 
     [AvaloniaFact]
-    public async Task Outcomes_in_part_failed_and_refused_get_their_headlines()
+    public async Task Outcomes_in_part_failed_refused_and_not_started_get_their_headlines()
     {
         var root = Stand.Root();
         var window = Stand.Open();
-        File.WriteAllText(Path.Combine(root, "input", "bad1.txt"), "x");
-        File.WriteAllText(Path.Combine(root, "input", "good.txt"), "x");
-        window.ById<ToggleButton>("tab_checks").Press();
-        window.ById<Button>("run_partial").Press();
+        File.WriteAllText(Path.Combine(root, "input", "a.txt"), "x");
+        window.ById<Button>("run_verify").Press();
         await Finished(window, "готово не полностью - не вышло: 1");
         Assert.Equal("partial", State(window));
-        window.ById<Button>("run_fail").Press();
+        File.WriteAllText(Path.Combine(root, "afile"), "x");
+        Type(window, "TargetBox", "afile");
+        window.ById<Button>("run_copy").Press();
         await Finished(window, "ошибка");
-        Assert.Contains("стенд: операция завершилась с ошибкой", window.Log());
+        Assert.Contains("FileExistsError", window.Log());
         Directory.CreateDirectory(Path.Combine(root, "gone"));
-        var box = window.Named<TextBox>("SourceBox");
-        box.Focus();
-        box.Text = "gone";
-        window.KeyPress(Key.Enter, RawInputModifiers.None, PhysicalKey.Enter, null);
+        Type(window, "SourceBox", "gone");
         Directory.Delete(Path.Combine(root, "gone"));
-        window.ById<ToggleButton>("tab_files").Press();
         window.ById<Button>("run_list").Press();
         await Finished(window, "отказ до начала");
         Assert.Equal("failed", State(window));
+
+        File.SetUnixFileMode(Path.Combine(root, Paths.DoorName), UnixFileMode.UserRead);
+        window.ById<Button>("run_list").Press();
+        await Finished(window, "не запустилось");
+        Assert.Equal("failed", State(window));
+        Assert.Equal("Файлы → Список: не запустилось - причина в журнале", window.Status());
+    }
+
+    private static void Type(Window window, string name, string text)
+    {
+        var box = window.Named<TextBox>(name);
+        box.Focus();
+        box.Text = text;
+        window.KeyPress(Key.Enter, RawInputModifiers.None, PhysicalKey.Enter, null);
     }
 
     [AvaloniaFact]
@@ -195,6 +206,20 @@ public class WindowTests
         Answer(await Asked(window), true);
         await Stand.Until(() => closed);
         Assert.Contains("остановлено закрытием окна", string.Join("\n", File.ReadAllLines(Path.Combine(Paths.Logs, $"gui-{System.DateTime.Now:yyyyMMdd}.log"))));
+    }
+
+    [AvaloniaFact]
+    public async Task A_forced_close_during_a_run_asks_the_door_to_stop_and_drops_the_session()
+    {
+        Stand.Root();
+        var window = Stand.Open();
+        window.ById<ToggleButton>("tab_checks").Press();
+        window.ById<Button>("run_long").Press();
+        await Stand.Until(() => State(window) == "run");
+        typeof(Window).GetMethod("CloseCore", BindingFlags.NonPublic | BindingFlags.Instance)!
+            .Invoke(window, [WindowCloseReason.ApplicationShutdown, true, false]);
+        Assert.False(window.IsVisible);
+        Assert.False(Directory.Exists(Path.Combine(Path.GetTempPath(), $"browsers_window_{System.Environment.ProcessId}")));
     }
 
     [AvaloniaFact]
@@ -250,10 +275,16 @@ public class WindowTests
         Assert.Equal("elsewhere", box.Text);
         Assert.Contains("запуск отменён - введённый путь не принят: missing-folder", window.Status());
         Assert.Equal("idle", State(window));
+        Directory.CreateDirectory(Path.Combine(root, "other"));
+        Type(window, "SourceBox", "other");
+        window.ById<Button>("run_list").Press();
+        await Finished(window, "готово");
 
         window.Named<Button>("ResetPathsButton").Press();
         Assert.Equal("input", box.Text);
         Assert.Equal("output", window.Named<TextBox>("TargetBox").Text);
+        var history = new PathHistory(Path.Combine(Paths.Config, "gui-history.json"));
+        Assert.Equal(new[] { "elsewhere", "input" }, history.Entries(true).Select(entry => Paths.Short(entry.Path)));
         window.Named<Button>("ListFilesButton").Press();
         await Stand.Until(() => window.Log().Contains("[окно] в источнике input: папок 0, файлов 0"));
     }
@@ -265,12 +296,14 @@ public class WindowTests
         var window = Stand.Open();
         var kept = Directory.CreateDirectory(Path.Combine(root, "kept")).FullName;
         var data = new DataTransfer();
-        data.Add(DataTransferItem.CreateFile((await window.StorageProvider.TryGetFolderFromPathAsync(kept))!));
+        data.Add(DataTransferItem.CreateFile((await window.StorageProvider.TryGetFolderFromPathAsync(kept + "/"))!));
         window.DragDrop(new Point(200, 200), RawDragEventType.DragEnter, data, DragDropEffects.Copy, RawInputModifiers.None);
         window.DragDrop(new Point(200, 200), RawDragEventType.Drop, data, DragDropEffects.Copy, RawInputModifiers.None);
         var box = window.Named<TextBox>("SourceBox");
         Assert.Equal("kept", box.Text);
         window.Named<Button>("SourcePinButton").Press();
+        Type(window, "SourceBox", "kept");
+        Assert.Contains("on", window.Named<Button>("SourcePinButton").Classes);
         var gone = Directory.CreateDirectory(Path.Combine(root, "gone")).FullName;
         box.Focus();
         box.Text = "gone";
@@ -278,6 +311,7 @@ public class WindowTests
         Directory.Delete(gone);
 
         var button = window.Named<Button>("SourceHistoryButton");
+        Assert.NotNull(button.GetLogicalDescendants().OfType<Avalonia.Controls.Shapes.Path>().Single().Data);
         var flyout = (Flyout)button.Flyout!;
         flyout.ShowAt(button);
         var rows = ((StackPanel)((ScrollViewer)flyout.Content!).Content!).Children.OfType<Button>().ToList();
@@ -356,6 +390,7 @@ public class WindowTests
             Assert.True(window.Named<MenuItem>("ThemeLight").IsChecked);
             Assert.NotEqual(((ISolidColorBrush)dark).Color, ((ISolidColorBrush)App.Ink("AppBg")).Color);
             Assert.Equal("light", Settings.Load().Look);
+            Assert.Equal(((ISolidColorBrush)App.Ink("ButtonBg")).Color, ((ISolidColorBrush)window.Named<Button>("ResetPathsButton").Background!).Color);
         }
         finally
         {
