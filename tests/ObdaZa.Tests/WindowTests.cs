@@ -260,9 +260,7 @@ public class WindowTests
         var window = Stand.Open();
         var box = window.Named<TextBox>("SourceBox");
         Directory.CreateDirectory(Path.Combine(root, "elsewhere"));
-        box.Focus();
-        box.Text = "elsewhere";
-        window.KeyPress(Key.Enter, RawInputModifiers.None, PhysicalKey.Enter, null);
+        Type(window, "SourceBox", "elsewhere");
         Assert.Equal("elsewhere", box.Text);
         window.Named<Button>("SourcePinButton").Press();
         Assert.Contains("on", window.Named<Button>("SourcePinButton").Classes);
@@ -305,9 +303,7 @@ public class WindowTests
         Type(window, "SourceBox", "kept");
         Assert.Contains("on", window.Named<Button>("SourcePinButton").Classes);
         var gone = Directory.CreateDirectory(Path.Combine(root, "gone")).FullName;
-        box.Focus();
-        box.Text = "gone";
-        window.KeyPress(Key.Enter, RawInputModifiers.None, PhysicalKey.Enter, null);
+        Type(window, "SourceBox", "gone");
         Directory.Delete(gone);
 
         var button = window.Named<Button>("SourceHistoryButton");
@@ -340,10 +336,7 @@ public class WindowTests
         Assert.True(Directory.Exists(Path.Combine(root, "input")));
         Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(root, "input")));
 
-        var box = window.Named<TextBox>("SourceBox");
-        box.Focus();
-        box.Text = ".";
-        window.KeyPress(Key.Enter, RawInputModifiers.None, PhysicalKey.Enter, null);
+        Type(window, "SourceBox", ".");
         ((Avalonia.Automation.Provider.IInvokeProvider)Avalonia.Automation.Peers.ControlAutomationPeer.CreatePeerForElement(item)).Invoke();
         Dispatcher.UIThread.RunJobs();
         Assert.Contains("корень программы не очищается", window.Status());
