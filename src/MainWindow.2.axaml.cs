@@ -381,7 +381,7 @@ public partial class MainWindow : Window
         string shown = PartOf(tab, PartsOf(tab));
 
         var runnable = tab.Cards()
-            .Where(card => card.Item1.Runs && card.Item1.FormFields.Any()
+            .Where(card => card.Item1.Runs && card.Item1.FormFields.Any() && card.Item1.Children.Count == 0
                                            && (shown.Length == 0 || BlockKey(card.Item1) == shown))
             .ToList();
 

@@ -31,6 +31,7 @@ public static class Lang
     private static readonly Dictionary<string, (string En, string De)> Exact = new();
     private static readonly List<Template> Templates = new();
     private static bool _loaded;
+    private static readonly object LoadGate = new();
 
     private static readonly string? Misses = Environment.GetEnvironmentVariable("BRITEREL_I18N_MISSES");
 
@@ -38,42 +39,46 @@ public static class Lang
 
     /// <summary>
     /// This runs at most once. The flag is set before the read, so a missing or broken file is
-    /// never retried. Entries loaded before an exception are kept.
+    /// never retried. Entries loaded before an exception are kept. Another thread waits at the
+    /// gate until the tables are filled.
     /// </summary>
     private static void Load()
     {
-        if (_loaded) return;
-        _loaded = true;
-        try
+        lock (LoadGate)
         {
-            var path = Path.Combine(AppContext.BaseDirectory, "config", "i18n.json");
-            if (!File.Exists(path)) return;
-            using var doc = JsonDocument.Parse(File.ReadAllText(path));
-            foreach (var pair in doc.RootElement.EnumerateObject())
+            if (_loaded) return;
+            _loaded = true;
+            try
             {
-                // A missing "en" falls back to the Russian key, and a missing "de" falls back to
-                // the English text.
-                var en = pair.Value.TryGetProperty("en", out var e) ? e.GetString() ?? pair.Name : pair.Name;
-                var de = pair.Value.TryGetProperty("de", out var d) ? d.GetString() ?? en : en;
-                if (Regex.IsMatch(pair.Name, @"\{\d+\}"))
+                var path = Path.Combine(AppContext.BaseDirectory, "config", "i18n.json");
+                if (!File.Exists(path)) return;
+                using var doc = JsonDocument.Parse(File.ReadAllText(path));
+                foreach (var pair in doc.RootElement.EnumerateObject())
                 {
-                    // Each "{n}" becomes a capture. The first is greedy and the rest are lazy.
-                    // Anchoring at both ends still makes the last one reach the end. For example,
-                    // "{0} из {1}" becomes ^(.+) из (.+?)$. Captures are passed in order of
-                    // appearance, whatever the numbers in the key.
-                    var parts = Regex.Split(pair.Name, @"\{\d+\}").Select(Regex.Escape).ToArray();
-                    var pattern = "^" + parts[0];
-                    for (var i = 1; i < parts.Length; i++)
-                        pattern += (i == 1 ? "(.+)" : "(.+?)") + parts[i];
-                    Templates.Add(new Template(new Regex(pattern + "$", RegexOptions.Singleline), en, de));
+                    // A missing "en" falls back to the Russian key, and a missing "de" falls back to
+                    // the English text.
+                    var en = pair.Value.TryGetProperty("en", out var e) ? e.GetString() ?? pair.Name : pair.Name;
+                    var de = pair.Value.TryGetProperty("de", out var d) ? d.GetString() ?? en : en;
+                    if (Regex.IsMatch(pair.Name, @"\{\d+\}"))
+                    {
+                        // Each "{n}" becomes a capture. The first is greedy and the rest are lazy.
+                        // Anchoring at both ends still makes the last one reach the end. For example,
+                        // "{0} из {1}" becomes ^(.+) из (.+?)$. Captures are passed in order of
+                        // appearance, whatever the numbers in the key.
+                        var parts = Regex.Split(pair.Name, @"\{\d+\}").Select(Regex.Escape).ToArray();
+                        var pattern = "^" + parts[0];
+                        for (var i = 1; i < parts.Length; i++)
+                            pattern += (i == 1 ? "(.+)" : "(.+?)") + parts[i];
+                        Templates.Add(new Template(new Regex(pattern + "$", RegexOptions.Singleline), en, de));
+                    }
+                    else Exact[pair.Name] = (en, de);
                 }
-                else Exact[pair.Name] = (en, de);
+                // Longest pattern first, so a more specific template is tried before a looser one that
+                // would also match.
+                Templates.Sort((a, b) => b.Pattern.ToString().Length.CompareTo(a.Pattern.ToString().Length));
             }
-            // Longest pattern first, so a more specific template is tried before a looser one that
-            // would also match.
-            Templates.Sort((a, b) => b.Pattern.ToString().Length.CompareTo(a.Pattern.ToString().Length));
+            catch { }
         }
-        catch { }
     }
 
     public static string T(string text) => T(text, 0);

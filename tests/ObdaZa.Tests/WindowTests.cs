@@ -123,6 +123,21 @@ public class WindowTests
     }
 
     [AvaloniaFact]
+    public async Task Ctrl_Enter_passes_over_a_card_with_children_that_is_not_shown()
+    {
+        Stand.Root("""
+            {"nodes":[{"id":"t","title":"T","children":[
+              {"id":"a","title":"A","runs":true,"fields":[{"id":"x","kind":"text"}]},
+              {"id":"n","title":"N","runs":true,"fields":[{"id":"y","kind":"text"}],"children":[{"id":"n1","runs":true}]}]}]}
+            """);
+        var window = Stand.Open();
+        window.ById<ToggleButton>("tab_t").Press();
+        window.KeyPress(Key.Enter, RawInputModifiers.Control, PhysicalKey.Enter, null);
+        Assert.Contains("===== T → A =====", window.Log());
+        await Stand.Until(() => State(window) != "run", 30, window.Log);
+    }
+
+    [AvaloniaFact]
     public async Task A_run_is_refused_below_the_minimum_asked_when_dangerous_and_not_started_beside_another()
     {
         Stand.Root();
