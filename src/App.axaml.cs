@@ -95,7 +95,7 @@ public partial class App : Application
         // Reuse the third transform so that re-centering after a Data change keeps the offset
         // SettleIcon applied. SettleIcon only acts when the group has exactly three children and
         // the third is a TranslateTransform.
-        Transform? offState = (path.RenderTransform as TransformGroup)?.Children is { Count: 3 } existing ? existing[2] : new TranslateTransform();
+        Transform? offset = (path.RenderTransform as TransformGroup)?.Children is { Count: 3 } existing ? existing[2] : new TranslateTransform();
 
         path.RenderTransform = new TransformGroup
         {
@@ -103,7 +103,7 @@ public partial class App : Application
             {
                 new TranslateTransform(dx, dy),
                 new ScaleTransform(IconScale, IconScale),
-                offState,
+                offset,
             },
         };
     }
@@ -120,14 +120,14 @@ public partial class App : Application
         if (path.FindAncestorOfType<Button>() is not { } button || TopLevel.GetTopLevel(path) is not { } window) return;
 
         // The icon's offset inside the button, summed up the visual tree.
-        double walk = window.RenderScaling, x = 0, y = 0;
+        double scaling = window.RenderScaling, x = 0, y = 0;
         // Bounds exclude render transforms, so the offset applied below doesn't feed back into
         // this sum.
         for (Visual? v = path; v is not null && v != button; v = v.GetVisualParent()) { x += v.Bounds.X; y += v.Bounds.Y; }
 
         // Skip if scaling, button size, offset and icon size are all unchanged since the last
         // pass.
-        string at = $"{walk}|{button.Bounds.Size}|{x}|{y}|{path.Bounds.Size}";
+        string at = $"{scaling}|{button.Bounds.Size}|{x}|{y}|{path.Bounds.Size}";
         if (at == place.At) return;
         place.At = at;
 

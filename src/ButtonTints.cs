@@ -45,9 +45,9 @@ public static class ButtonTints
     private static IBrush Towards(IBrush brush, IBrush other, double share)
     {
         if (brush is not ISolidColorBrush from || other is not ISolidColorBrush to) return brush;
-        var a = from.Color;
-        var c = to.Color;
-        return new SolidColorBrush(Color.FromArgb(a.A, Step(a.R, c.R), Step(a.G, c.G), Step(a.B, c.B)), brush.Opacity);
+        var color = from.Color;
+        var goal = to.Color;
+        return new SolidColorBrush(Color.FromArgb(color.A, Step(color.R, goal.R), Step(color.G, goal.G), Step(color.B, goal.B)), brush.Opacity);
 
         // The step never leaves the range between value and target while share is between 0 and 1,
         // so the byte cast cannot wrap.
@@ -82,8 +82,8 @@ public static class ButtonTints
         if (app.ApplicationLifetime is not IClassicDesktopStyleApplicationLifetime desktop) return;
         // Palette switches repaint every open window; windows opened afterwards pick
         // the fresh dictionaries up in Wear when their buttons load.
-        foreach (var win in desktop.Windows)
-            foreach (var button in win.GetVisualDescendants().OfType<Button>())
+        foreach (var window in desktop.Windows)
+            foreach (var button in window.GetVisualDescendants().OfType<Button>())
                 Wear(button);
     }
 
@@ -91,11 +91,11 @@ public static class ButtonTints
     private static void Wear(Button button)
     {
         foreach ((string key, IBrush brush) in Rims)
-            ((StyledElement)button).Resources[key] = brush;
+            button.Resources[key] = brush;
         // Until the template is applied there is no presenter, so only the rims land; the fill
         // states arrive when Wear runs again.
         if (button.Presenter is not { } presenter) return;
         foreach ((string key, IBrush brush) in States)
-            ((StyledElement)presenter).Resources[key] = brush;
+            presenter.Resources[key] = brush;
     }
 }

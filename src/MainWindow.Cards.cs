@@ -29,7 +29,7 @@ public partial class MainWindow : Window
         // order.
         foreach ((Node host, List<Node> guests) in section.Cards())
         {
-            if (host.Children.Count > 0 || !parts.All(block => block.Item1 != BlockKey(host)))
+            if (host.Children.Count > 0 || parts.Any(block => block.Item1 == BlockKey(host)))
             {
                 continue;
             }
@@ -39,9 +39,9 @@ public partial class MainWindow : Window
 
         // Counted over leaf cards that have form fields; with zero or one such card the section is
         // not split and an empty list is returned, even when several blocks were collected above.
-        bool one = section.Cards().Count(card => card.Item1.Children.Count == 0 && card.Item1.FormFields.Any()) <= 1;
+        bool single = section.Cards().Count(card => card.Card.Children.Count == 0 && card.Card.FormFields.Any()) <= 1;
 
-        return one ? new List<(string, Node)>() : parts;
+        return single ? new List<(string, Node)>() : parts;
     }
 
     /// Часть, выбранная в прошлый раз, а если раньше не выбирали или выбранной больше нет - первая по порядку.
@@ -92,7 +92,7 @@ public partial class MainWindow : Window
                 Text = Upper(node.BlockName.Length > 0 ? node.BlockName : node.Name)
             });
 
-            ToggleButton sw = new()
+            ToggleButton toggle = new()
             {
                 Classes = { "switch", "part" },
                 Content = row,
@@ -100,9 +100,9 @@ public partial class MainWindow : Window
                 IsChecked = key == shown
             };
 
-            AutomationProperties.SetAutomationId(sw, "part_" + node.Id);
-            ToolTip.SetTip(sw, TipOf(node));
-            sw.Click += (_, _) =>
+            AutomationProperties.SetAutomationId(toggle, "part_" + node.Id);
+            ToolTip.SetTip(toggle, TipOf(node));
+            toggle.Click += (_, _) =>
             {
                 // The choice is remembered per section id, so coming back to the tab shows the
                 // same part; the whole card area is rebuilt rather than toggling buttons in place.
@@ -118,8 +118,8 @@ public partial class MainWindow : Window
             }
 
             PartRow.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Star));
-            Grid.SetColumn(sw, PartRow.ColumnDefinitions.Count - 1);
-            PartRow.Children.Add(sw);
+            Grid.SetColumn(toggle, PartRow.ColumnDefinitions.Count - 1);
+            PartRow.Children.Add(toggle);
         }
     }
 
@@ -152,7 +152,7 @@ public partial class MainWindow : Window
         string shown = PartOf(_tab, parts);
         BuildParts(_tab, parts, shown);
 
-        Dictionary<string, WrapPanel> oddBlocks = new();
+        Dictionary<string, WrapPanel> sharedBlocks = new();
 
         foreach ((Node host, List<Node> guests) in _tab.Cards())
         {
@@ -183,27 +183,27 @@ public partial class MainWindow : Window
 
                 // Cards without fields of one block share a single card made on first sight; later
                 // ones just add their run button to its wrap panel.
-                if (!oddBlocks.TryGetValue(id, out WrapPanel? odd))
+                if (!sharedBlocks.TryGetValue(id, out WrapPanel? shared))
                 {
-                    odd = new WrapPanel { Orientation = Avalonia.Layout.Orientation.Horizontal };
-                    oddBlocks[id] = odd;
+                    shared = new WrapPanel { Orientation = Avalonia.Layout.Orientation.Horizontal };
+                    sharedBlocks[id] = shared;
 
-                    StackPanel crumb = new();
+                    StackPanel inner = new();
 
                     if (named)
                     {
-                        crumb.Children.Add(new TextBlock
+                        inner.Children.Add(new TextBlock
                         {
                             Classes = { "grp", "cardname" },
                             Text = Upper(host.BlockName.Length > 0 ? host.BlockName : _tab.Name)
                         });
                     }
 
-                    crumb.Children.Add(odd);
-                    Cards.Children.Add(new Border { Classes = { "opcard" }, Child = crumb });
+                    inner.Children.Add(shared);
+                    Cards.Children.Add(new Border { Classes = { "opcard" }, Child = inner });
                 }
 
-                odd.Children.Add(RunButton(host));
+                shared.Children.Add(RunButton(host));
             }
         }
 
@@ -306,7 +306,8 @@ public partial class MainWindow : Window
             }
 
             button.Content = Upper(node.Name);
-            Avalonia.Controls.Shapes.Path? accent = SignOf(node);
+            // Only notes a sign the icon set lacks; the header button shows no sign.
+            SignOf(node);
         }
         else
         {
@@ -381,12 +382,12 @@ public partial class MainWindow : Window
         string shown = PartOf(tab, PartsOf(tab));
 
         var runnable = tab.Cards()
-            .Where(card => card.Item1.Runs && card.Item1.FormFields.Any() && card.Item1.Children.Count == 0
-                                           && (shown.Length == 0 || BlockKey(card.Item1) == shown))
+            .Where(card => card.Card.Runs && card.Card.FormFields.Any() && card.Card.Children.Count == 0
+                                           && (shown.Length == 0 || BlockKey(card.Card) == shown))
             .ToList();
 
         // With none or several runnable cards there is no single target, and null is returned.
-        return runnable.Count == 1 ? runnable[0].Item1 : null;
+        return runnable.Count == 1 ? runnable[0].Card : null;
     }
 
     private void WireRun()

@@ -29,7 +29,7 @@ public partial class MainWindow : Window
             /// <summary>
             /// Raises Click directly, so handlers run as on a mouse press without the menu opening.
             /// </summary>
-            public void Invoke() => this.Owner.RaiseEvent(new RoutedEventArgs(ClickEvent));
+            public void Invoke() => Owner.RaiseEvent(new RoutedEventArgs(ClickEvent));
         }
     }
 }

@@ -35,11 +35,11 @@ public partial class MainWindow : Avalonia.Controls.Window
         for (int i = 1; i < parts.Length; i++)
         {
             inlines.Add(new Avalonia.Controls.Documents.Run(" · ") { Foreground = sep });
-            var kv = parts[i].Split(" / ", 2);
-            if (kv.Length == 2)
+            var pair = parts[i].Split(" / ", 2);
+            if (pair.Length == 2)
             {
-                var value = kv[0];
-                var limit = kv[1];
+                var value = pair[0];
+                var limit = pair[1];
                 inlines.Add(new Avalonia.Controls.Documents.Run(value) { Foreground = ReadableInJournal("ProgressInk", "LogGood") });
                 inlines.Add(new Avalonia.Controls.Documents.Run(" / ") { Foreground = sep });
                 inlines.Add(new Avalonia.Controls.Documents.Run(limit) { Foreground = App.Ink("BurnInk") });
@@ -125,7 +125,7 @@ public partial class MainWindow : Avalonia.Controls.Window
             HardStop(Lang.F("[окно] сигнал остановки не записан ({0}): операция завершена принудительно", error));
             return;
         }
-        _killTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(120) };
+        _killTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(StopWaitSeconds) };
         _killTimer.Tick += (_, _) => HardStop(Lang.F("[окно] операция не остановилась за {0} с: завершена принудительно", StopWaitSeconds));
         _killTimer.Start();
     }
@@ -158,7 +158,7 @@ public partial class MainWindow : Avalonia.Controls.Window
         ShowClock();
         string elapsed = Clock(DateTime.Now - _started);
         // Code -1 means the process never started, so there is no result to read.
-        RunResult result = code == -1 ? null : Door.ReadResult();
+        RunResult? result = code == -1 ? null : Door.ReadResult();
         if (code == -1)
         {
             _finish = null;
@@ -211,7 +211,7 @@ public partial class MainWindow : Avalonia.Controls.Window
         }
     }
 
-    private void OnClosing(object sender, WindowClosingEventArgs e)
+    private void OnClosing(object? sender, WindowClosingEventArgs e)
     {
         // Only a user close is deferred. Other close reasons fall through and the window closes at
         // once.
@@ -238,7 +238,7 @@ public partial class MainWindow : Avalonia.Controls.Window
         {
             // Не жёстко: операция просится остановиться сама
             Door.AskToStop();
-            ended = _runner.WaitForExit(LogLimit);
+            ended = _runner.WaitForExit(CloseWaitMilliseconds);
         }
         SaveWindow();
         // The session is kept if the operation outlived the wait, since it may still be using it.

@@ -24,8 +24,10 @@ public partial class MainWindow : Window
 {
     private const string AppTitle = "ObdaZa";
     private const int StopWaitSeconds = 120;
-    // Lines the journal panel keeps; a window closed under a run waits as many milliseconds for it to stop.
+    // Lines the journal panel keeps.
     private const int LogLimit = 3000;
+    // How long a window closed under a run waits for it to stop.
+    private const int CloseWaitMilliseconds = 3000;
 
     private readonly Settings _settings;
     private readonly Runner _runner = new();

@@ -184,11 +184,11 @@ public partial class MainWindow : Window
         if (_clearing) { Say("очистка уже идёт", true); return; }
         var from = _source;
         var to = _target;                               // what is chosen right now: nothing is changed or deleted until the answer arrives
-        var asked = string.Equals(from, to, StringComparison.OrdinalIgnoreCase);
+        var same = string.Equals(from, to, StringComparison.OrdinalIgnoreCase);
         var paths = new List<(bool isSource, string path)>();
         if (source) paths.Add((true, from));
         // When both sides are chosen and they are the same folder, it is cleared only once.
-        if (target && !(source && asked)) paths.Add((false, to));
+        if (target && !(source && same)) paths.Add((false, to));
         var working = WorkingFolders;
         foreach (var (_, path) in paths)
         {
@@ -199,11 +199,11 @@ public partial class MainWindow : Window
         }
         // Paths that lie inside none of the program's working folders get an extra, stronger
         // warning that profiles and data will be lost.
-        var fixedPaths = paths.Where(item => !working.Any(folder => IsWithin(item.path, folder))).ToList();
-        if (fixedPaths.Count > 0)
+        var outsidePaths = paths.Where(item => !working.Any(folder => IsWithin(item.path, folder))).ToList();
+        if (outsidePaths.Count > 0)
         {
             var detail = new List<string> { "Будут удалены все файлы и вложенные папки - сборки вместе с их профилями: закладками, паролями, расширениями." };
-            foreach (var (_, folder) in fixedPaths) { detail.Add(""); detail.Add(folder); detail.Add(LocationForAsk(folder)); }
+            foreach (var (_, folder) in outsidePaths) { detail.Add(""); detail.Add(folder); detail.Add(LocationForAsk(folder)); }
             // A null answer means the user declined. Nothing has been changed yet.
             if (await Dialog.Ask(this, "Очистить папку вне программы?", detail, "УДАЛИТЬ", Tone.Danger) == null) return;
         }
@@ -306,10 +306,10 @@ public partial class MainWindow : Window
     // Face of a tab: the sign and the upper-case name in a row, the description under it.
     private static Control Face(Avalonia.Controls.Shapes.Path? sign, string name, string about)
     {
-        var name2 = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 7, HorizontalAlignment = HorizontalAlignment.Center };
-        if (sign != null) name2.Children.Add(sign);
-        name2.Children.Add(new TextBlock { Classes = { "bigname" }, Text = Upper(name) });
-        var wrapper = new StackPanel { VerticalAlignment = VerticalAlignment.Center, Children = { name2 } };
+        var nameRow = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 7, HorizontalAlignment = HorizontalAlignment.Center };
+        if (sign != null) nameRow.Children.Add(sign);
+        nameRow.Children.Add(new TextBlock { Classes = { "bigname" }, Text = Upper(name) });
+        var wrapper = new StackPanel { VerticalAlignment = VerticalAlignment.Center, Children = { nameRow } };
         if (about.Length > 0) wrapper.Children.Add(new TextBlock { Classes = { "bigabout" }, Text = about });
         return wrapper;
     }
