@@ -24,7 +24,7 @@ public static class Journal
     public static void Add(string line, LogTone tone) => AddMany([line], tone);
 
     /// <summary>
-    /// Each id is translated before it is shown or written, so the file holds the interface
+    /// Each line is translated before it is shown or written, so the file holds the interface
     /// language of that moment. One timestamp covers the whole batch. A tone that is passed in
     /// overrides per-line detection for every line.
     /// </summary>
@@ -34,9 +34,9 @@ public static class Journal
         var shown = new List<LogLine>(lines.Count);
         var written = new StringBuilder();
         var stamp = DateTime.Now.ToString("HH:mm:ss");
-        foreach (var id in lines)
+        foreach (var line in lines)
         {
-            var text = Lang.T(id);
+            var text = Lang.T(line);
             shown.Add(new LogLine(text, tone ?? Tone(text)));
             written.Append(stamp).Append("  ").AppendLine(text);
         }

@@ -214,9 +214,9 @@ public static class Lang
             if (control is TextBox { PlaceholderText: { } placeholder } input
                 && Translate(input, "Placeholder", placeholder) is { } hint && hint != placeholder)
                 input.PlaceholderText = hint;
-            if (control is ComboBox { PlaceholderText: { } chip } combo
-                && Translate(combo, "Placeholder", chip) is { } chipText && chipText != chip)
-                combo.PlaceholderText = chipText;
+            if (control is ComboBox { PlaceholderText: { } prompt } combo
+                && Translate(combo, "Placeholder", prompt) is { } promptText && promptText != prompt)
+                combo.PlaceholderText = promptText;
             if (Avalonia.Controls.ToolTip.GetTip(control) is string tip
                 && Translate(control, "Tip", tip) is { } tipText && tipText != tip)
                 Avalonia.Controls.ToolTip.SetTip(control, tipText);

@@ -128,8 +128,8 @@ public sealed class Form
             // When the first field draws its own head and has no guests, the group title goes
             // inside that head instead of on a separate line above. Flag and number fields have no
             // head, so their groups always get the separate title.
-            var common = Heads(flat[0]) && !guests[flat[0].Id].Any();
-            if (!common)
+            var titleInHead = Heads(flat[0]) && !guests[flat[0].Id].Any();
+            if (!titleInHead)
                 panel.Children.Add(new TextBlock { Classes = { "grp" }, Text = title });
 
             for (var index = 0; index < flat.Count; index++)
@@ -140,7 +140,7 @@ public sealed class Form
 
                 // Only the first row receives the title. Every other row gets an empty block and
                 // uses the ordinary layout.
-                var main = Cell(field, [.. guests[field.Id]], index == 0 & common ? title : "");
+                var main = Cell(field, [.. guests[field.Id]], index == 0 && titleInHead ? title : "");
 
                 // Два текстовых поля подряд без гостей встают в одну строку.
                 if (field.Kind == "text" && index + 1 < flat.Count && flat[index + 1].Kind == "text"
@@ -160,10 +160,10 @@ public sealed class Form
 
             // Blocks holding checkbox rows or text take the full width. They also end the current
             // two-column pair, so the next narrow block starts a fresh pair below.
-            var above = flat.Any(field => field.Kind is "checkboxes" or "text");
+            var fullWidth = flat.Any(field => field.Kind is "checkboxes" or "text");
             var block = new Border { Classes = { "grp", "fblock" }, Child = panel };
 
-            if (above)
+            if (fullWidth)
             {
                 left = null; right = null; leftWeight = rightWeight = 0;
                 stack.Children.Add(block);
@@ -180,7 +180,7 @@ public sealed class Form
 
             // This is a rough height estimate used to balance the columns. For example, a separate
             // title (33), a checkbox without a note (38) and one with a note (53) give 124.
-            var weight = (common ? 10d : 33) + flat.Sum(field => field.Kind switch
+            var weight = (titleInHead ? 10d : 33) + flat.Sum(field => field.Kind switch
             {
                 "checkbox" when field.Note.Length <= 0 => 38,
                 "checkbox" => 53,
@@ -532,8 +532,7 @@ public sealed class Form
         // text.
         var text = field.OptionsError.Length > 0 ? field.OptionsError : Lang.T("вариантов нет");
         NoOptions.Add(field.Id + ": " + text);
-        var note = new TextBlock { Classes = { "note", "warn" }, Text = text, VerticalAlignment = VerticalAlignment.Center, TextWrapping = Avalonia.Media.TextWrapping.Wrap };
-        return note;
+        return new TextBlock { Classes = { "note", "warn" }, Text = text, VerticalAlignment = VerticalAlignment.Center, TextWrapping = Avalonia.Media.TextWrapping.Wrap };
     }
 
     private TextBox TextBox(Field field)
