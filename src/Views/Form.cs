@@ -523,7 +523,7 @@ public sealed class Form
         // Each brush is the manifest colour at a different opacity: 0.30, 0.165 and 0.28.
         button.Resources["BrandInk"] = new SolidColorBrush(rgb, 0.30);
         button.Resources["BrandRim"] = new SolidColorBrush(rgb, 0.165);
-        button.Resources["BrandWash"] = new SolidColorBrush(rgb, 0.28);
+        button.Resources["BrandWash"] = new SolidColorBrush(rgb, ButtonTints.BrandWash);
     }
 
     private TextBlock NoOptionsNote(Field field)

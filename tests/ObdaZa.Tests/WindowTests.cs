@@ -21,7 +21,7 @@ using Xunit;
 
 namespace ObdaZa.Tests;
 
-/// <summary>The window's jobs, on the stand-in door, through its own controls.</summary>
+/// <summary>What the window does, on the stand-in door, through its own controls.</summary>
 public class WindowTests
 {
     private static string State(Window window) => MainStates.FirstOrDefault(window.Named<Ellipse>("StateDot").Classes.Contains) ?? "idle";
