@@ -48,7 +48,7 @@ public partial class App
     // monospace font; the monospace font's second slot has no key of its own and stays out.
     private static readonly string[] PaletteKeys =
     [
-        "BorderSoft", "SwitchBorder", "ButtonBg", "SepInk", "Quasar",
+        "BorderSoft", "SwitchBorder", "ButtonBg", "SepInk", "Accent",
         "SwitchOn", "RowPickedIdle", "SeaInk", "InputBg", "CrumbInk",
         "RowHover", "ActFill", "SwitchBg", "FocusBorder", "ListBg",
         "Run", "RunBg", "RunBorder", "DotOk", "WarnBg",
@@ -90,7 +90,7 @@ public partial class App
             ("TextMain", XamlClosure_1.Build_155), ("LogPlain", XamlClosure_1.Build_156), ("TextMuted", XamlClosure_1.Build_157),
             ("BorderSoft", XamlClosure_1.Build_158), ("SwitchBorder", XamlClosure_1.Build_159), ("FocusBorder", XamlClosure_1.Build_160),
             ("SepInk", XamlClosure_1.Build_162), ("RowHover", XamlClosure_1.Build_163), ("DotIdle", XamlClosure_1.Build_165),
-            ("Quasar", XamlClosure_1.Build_166), ("SeaInk", XamlClosure_1.Build_167), ("LogMuted", XamlClosure_1.Build_168),
+            ("Accent", XamlClosure_1.Build_166), ("SeaInk", XamlClosure_1.Build_167), ("LogMuted", XamlClosure_1.Build_168),
             ("RowPickedIdle", XamlClosure_1.Build_169), ("ActFill", XamlClosure_1.Build_171), ("LogHead", XamlClosure_1.Build_173),
             ("ProgressInk", XamlClosure_1.Build_173), ("Run", XamlClosure_1.Build_174), ("LogGood", XamlClosure_1.Build_174),
             ("RunBg", XamlClosure_1.Build_175), ("RunBorder", XamlClosure_1.Build_176), ("DotOk", XamlClosure_1.Build_177),
@@ -100,14 +100,14 @@ public partial class App
             ("Tangerine", XamlClosure_1.Build_186), ("BurnInk", XamlClosure_1.Build_187), ("LogBad", XamlClosure_1.Build_187),
             ("DotBad", XamlClosure_1.Build_187), ("PinBg", XamlClosure_1.Build_188), ("PinBorder", XamlClosure_1.Build_189));
         Resources.ThemeDictionaries[CodeDark] = Look(
-            ("AmberInk", XamlClosure_1.Build_127), ("Quasar", XamlClosure_1.Build_128), ("Run", XamlClosure_1.Build_129),
+            ("AmberInk", XamlClosure_1.Build_127), ("Accent", XamlClosure_1.Build_128), ("Run", XamlClosure_1.Build_129),
             ("BurnInk", XamlClosure_1.Build_130), ("SeaInk", XamlClosure_1.Build_131), ("MarkInk", XamlClosure_1.Build_132),
             ("CrumbInk", XamlClosure_1.Build_133), ("DotIdle", XamlClosure_1.Build_134), ("DotOk", XamlClosure_1.Build_135),
             ("DotWarn", XamlClosure_1.Build_136), ("DotBad", XamlClosure_1.Build_137), ("LogPlain", XamlClosure_1.Build_138),
             ("LogMuted", XamlClosure_1.Build_139), ("LogHead", XamlClosure_1.Build_140), ("LogGood", XamlClosure_1.Build_141),
             ("LogWarn", XamlClosure_1.Build_142), ("LogBad", XamlClosure_1.Build_143));
         Resources.ThemeDictionaries[VaultDark] = Look(
-            ("AmberInk", XamlClosure_1.Build_190), ("Quasar", XamlClosure_1.Build_191), ("Run", XamlClosure_1.Build_192),
+            ("AmberInk", XamlClosure_1.Build_190), ("Accent", XamlClosure_1.Build_191), ("Run", XamlClosure_1.Build_192),
             ("BurnInk", XamlClosure_1.Build_193), ("SeaInk", XamlClosure_1.Build_194), ("MarkInk", XamlClosure_1.Build_195),
             ("CrumbInk", XamlClosure_1.Build_196), ("DotIdle", XamlClosure_1.Build_197), ("DotOk", XamlClosure_1.Build_198),
             ("DotWarn", XamlClosure_1.Build_199), ("DotBad", XamlClosure_1.Build_200), ("LogPlain", XamlClosure_1.Build_201),

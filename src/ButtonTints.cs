@@ -63,13 +63,13 @@ public static class ButtonTints
         // Without a running application there are no resources to read or write.
         if (Application.Current is not { } app) return;
         foreach (var key in RimKeys) Rims[key] = Dim(App.Ink(key));
-        app.Resources["RimAccent"] = Dim(App.Ink("Quasar"));
+        app.Resources["RimAccent"] = Dim(App.Ink("Accent"));
         app.Resources["RimBurn"] = Dim(App.Ink("BurnInk"));
         app.Resources["RimFocus"] = Dim(App.Ink("FocusBorder"));
         app.Resources["RestFill"] = App.Ink("ButtonBg");
         IBrush ink = App.Ink("TextMain");
         foreach (var key in FillKeys) States[key] = Towards(App.Ink(key), ink, HoverLift);
-        States["SwitchOn"] = Towards(App.Ink("SwitchOn"), App.Ink("Quasar"), OnLift);
+        States["SwitchOn"] = Towards(App.Ink("SwitchOn"), App.Ink("Accent"), OnLift);
         // The class handler is global and would fire once per registration, so it is added only on
         // the first call.
         if (!_hooked)

@@ -46,7 +46,7 @@ public partial class MainWindow : Avalonia.Controls.Window
             }
             else
             {
-                inlines.Add(new Avalonia.Controls.Documents.Run(parts[i]) { Foreground = App.Ink("Quasar") });
+                inlines.Add(new Avalonia.Controls.Documents.Run(parts[i]) { Foreground = App.Ink("Accent") });
             }
         }
         // While the row is already visible, only its text is replaced and the reader's scroll

@@ -97,7 +97,7 @@ namespace CompiledAvaloniaXaml {
             AddStyle(s => s.OfType<Button>().Class("act"), Set(Layoutable.HeightProperty, 32d), Set(Layoutable.MinHeightProperty, 32d), Set(TemplatedControl.PaddingProperty, new Thickness(18d, 0d, 18d, 0d)), Set(Layoutable.MarginProperty, new Thickness(6d, 0d, 0d, 0d)), Set(TemplatedControl.CornerRadiusProperty, new CornerRadius(6d, 6d, 6d, 6d)), Dyn(TemplatedControl.FontSizeProperty, "FontPanel"), Dyn(TemplatedControl.BackgroundProperty, "ActFill"), Dyn(TemplatedControl.BorderBrushProperty, "ActFill"), Dyn(TemplatedControl.ForegroundProperty, "OnAccent"), Set(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center));
             // OnAccent is repeated for the foreground here because the theme's hover state also
             // rewrites the presenter's foreground.
-            AddStyle(s => s.OfType<Button>().Class("act").Class(":pointerover").Template().OfType<ContentPresenter>().Name("PART_ContentPresenter"), Dyn(ContentPresenter.BackgroundProperty, "ActFill"), Dyn(ContentPresenter.BorderBrushProperty, "Quasar"), Dyn(ContentPresenter.ForegroundProperty, "OnAccent"));
+            AddStyle(s => s.OfType<Button>().Class("act").Class(":pointerover").Template().OfType<ContentPresenter>().Name("PART_ContentPresenter"), Dyn(ContentPresenter.BackgroundProperty, "ActFill"), Dyn(ContentPresenter.BorderBrushProperty, "Accent"), Dyn(ContentPresenter.ForegroundProperty, "OnAccent"));
             // This has the same specificity as neither of the rules above; it adds one more class,
             // so it overrides the "act" fill for burn buttons.
             AddStyle(s => s.OfType<Button>().Class("act").Class("actburn"), Dyn(TemplatedControl.BackgroundProperty, "ActBurnFill"), Dyn(TemplatedControl.BorderBrushProperty, "ActBurnFill"));
@@ -150,7 +150,7 @@ namespace CompiledAvaloniaXaml {
             AddStyle(s => s.OfType<Button>().Class("small").Class("burn"), Dyn(TemplatedControl.BorderBrushProperty, "WarnBorder"), Dyn(TemplatedControl.ForegroundProperty, "BurnInk"));
             AddStyle(s => s.OfType<Button>().Class("small").Class("burn").Class(":pointerover").Template().OfType<ContentPresenter>().Name("PART_ContentPresenter"), Dyn(ContentPresenter.ForegroundProperty, "BurnInk"), Dyn(ContentPresenter.BorderBrushProperty, "RimBurn"));
             AddStyle(s => s.OfType<Button>().Class("small").Class("burn").Descendant().OfType<Path>().Class("icon"), Dyn(Shape.StrokeProperty, "BurnInk"));
-            AddStyle(s => s.OfType<Ellipse>().Class("pulsedot"), Set(Layoutable.WidthProperty, 6d), Set(Layoutable.HeightProperty, 6d), Set(Layoutable.MarginProperty, new Thickness(0d, 0d, 7d, 0d)), Set(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center), Dyn(Shape.FillProperty, "Quasar"));
+            AddStyle(s => s.OfType<Ellipse>().Class("pulsedot"), Set(Layoutable.WidthProperty, 6d), Set(Layoutable.HeightProperty, 6d), Set(Layoutable.MarginProperty, new Thickness(0d, 0d, 7d, 0d)), Set(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center), Dyn(Shape.FillProperty, "Accent"));
             // Runs for 0.9 s forever, alternating direction, so opacity eases from 1 down to 0.2
             // and back again: a full bright-dim-bright cycle takes 1.8 s. It keeps running only
             // while the dot carries both "pulsedot" and "live", so removing "live" stops the pulse
@@ -162,13 +162,13 @@ namespace CompiledAvaloniaXaml {
             // only the fill. Ellipses and TextBlocks sharing the same "state" classes are styled
             // separately, so a dot and its label can use different brushes for the same state.
             AddStyle(s => s.OfType<Ellipse>().Class("state"), Set(Layoutable.WidthProperty, 8d), Set(Layoutable.HeightProperty, 8d), Set(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center), Dyn(Shape.FillProperty, "DotIdle"));
-            AddStyle(s => s.OfType<Ellipse>().Class("state").Class("run"), Dyn(Shape.FillProperty, "Quasar"));
+            AddStyle(s => s.OfType<Ellipse>().Class("state").Class("run"), Dyn(Shape.FillProperty, "Accent"));
             AddStyle(s => s.OfType<Ellipse>().Class("state").Class("done"), Dyn(Shape.FillProperty, "DotOk"));
             AddStyle(s => s.OfType<Ellipse>().Class("state").Class("partial"), Dyn(Shape.FillProperty, "DotWarn"));
             AddStyle(s => s.OfType<Ellipse>().Class("state").Class("failed"), Dyn(Shape.FillProperty, "DotBad"));
             AddStyle(s => s.OfType<Ellipse>().Class("state").Class("stopped"), Dyn(Shape.FillProperty, "MarkInk"));
             AddStyle(s => s.OfType<TextBlock>().Class("state"), Dyn(TextBlock.FontSizeProperty, "FontCaption"), Set(TextBlock.FontWeightProperty, FontWeight.SemiBold), Dyn(TextBlock.ForegroundProperty, "TextMuted"), Set(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center));
-            AddStyle(s => s.OfType<TextBlock>().Class("state").Class("run"), Dyn(TextBlock.ForegroundProperty, "Quasar"));
+            AddStyle(s => s.OfType<TextBlock>().Class("state").Class("run"), Dyn(TextBlock.ForegroundProperty, "Accent"));
             AddStyle(s => s.OfType<TextBlock>().Class("state").Class("done"), Dyn(TextBlock.ForegroundProperty, "Run"));
             AddStyle(s => s.OfType<TextBlock>().Class("state").Class("partial"), Dyn(TextBlock.ForegroundProperty, "AmberInk"));
             AddStyle(s => s.OfType<TextBlock>().Class("state").Class("failed"), Dyn(TextBlock.ForegroundProperty, "BurnInk"));
